@@ -81,6 +81,7 @@ namespace logisticUpdate
                     if ((me.Equals(whoupdate) || whoupdate.Equals("0")) && !serverVersion.Equals(localVersion))
                     {
                         Application.Run(LogisticUpdate.getInstance(doc));
+                        break;
                     }
                 }
                 Process.Start(Application.StartupPath + "\\logistic.exe");
