@@ -48,23 +48,25 @@ namespace logisticUpdate
                 string me = ConfigurationManager.AppSettings["whoupdate"];
                 XmlNodeList list = doc.SelectSingleNode("Product/FileList").ChildNodes;
                 bar.Maximum = list.Count;
-                WebClient wc = new WebClient();
-                foreach (XmlNode nd in list)
+                using (WebClient wc = new WebClient())
                 {
-                    string name = nd.SelectSingleNode("name").InnerText.Trim();
-                    string version = nd.SelectSingleNode("version").InnerText.Trim();
-                    string whoupdate = nd.SelectSingleNode("whoupdate").InnerText.Trim();
-                    string path = name.Substring(name.IndexOf('/') + 1);
-                    if ((me.Equals(whoupdate) || whoupdate.Equals("0")) && !version.Equals(ConfigurationManager.AppSettings[path]))
+                    foreach (XmlNode nd in list)
                     {
-                        label.Text = "正在更新 " + path;
-                        Application.DoEvents();
-                        string temp = Application.StartupPath + "/temp/" + path;
-                        wc.DownloadFile(new Uri(new Uri(url), name), temp);
-                        File.Copy(temp, Application.StartupPath + "/" + path, true);
-                        Util.SetValue(path, version);
+                        string name = nd.SelectSingleNode("name").InnerText.Trim();
+                        string version = nd.SelectSingleNode("version").InnerText.Trim();
+                        string whoupdate = nd.SelectSingleNode("whoupdate").InnerText.Trim();
+                        string path = name.Substring(name.IndexOf('/') + 1);
+                        if ((me.Equals(whoupdate) || whoupdate.Equals("0")) && !version.Equals(ConfigurationManager.AppSettings[path]))
+                        {
+                            label.Text = "正在更新 " + path;
+                            Application.DoEvents();
+                            string temp = Application.StartupPath + "/temp/" + path;
+                            wc.DownloadFile(new Uri(new Uri(url), name), temp);
+                            File.Copy(temp, Application.StartupPath + "/" + path, true);
+                            Util.SetValue(path, version);
+                        }
+                        bar.Value++;
                     }
-                    bar.Value++;
                 }
             }
             catch (Exception e1)

@@ -55,8 +55,9 @@ namespace logisticUpdate
                 }
                 checkUpdate();
             }
-            catch (Exception)
+            catch (Exception e1)
             {
+                System.Windows.Forms.MessageBox.Show("程序更新失败！" + e1.Message);
             }
         }
 
@@ -67,7 +68,11 @@ namespace logisticUpdate
             doc.XmlResolver = null;
             try
             {
-                doc.Load(wc.OpenRead(ConfigurationManager.AppSettings["url"])); //执行文件或DLL文件下载地址
+                using (wc)
+                using (Stream stream = wc.OpenRead(ConfigurationManager.AppSettings["url"]))
+                {
+                    doc.Load(stream); //执行文件或DLL文件下载地址
+                }
                 wc = null;
                 XmlNode node = doc.SelectSingleNode("Product/FileList");
                 foreach (XmlNode nd in node.ChildNodes)
