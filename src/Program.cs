@@ -41,13 +41,11 @@ namespace logisticUpdate
             Application.SetCompatibleTextRenderingDefault(false);
             try
             {
-                bool b = Directory.Exists(System.Windows.Forms.Application.StartupPath + "/temp");
-                if (!b)
+                if (!Directory.Exists(System.Windows.Forms.Application.StartupPath + "/temp"))
                 {
                     System.IO.Directory.CreateDirectory(System.Windows.Forms.Application.StartupPath + "/temp");
                 }
-                b = IsConnectedToInternet();
-                if (!b)
+                if (!IsConnectedToInternet())
                 {
                     System.Windows.Forms.MessageBox.Show(null, "您的电脑没有连接到网络，请检查网络连接是否正常！", "网络异常",
                                 MessageBoxButtons.OK, MessageBoxIcon.Warning);
