@@ -98,10 +98,8 @@ namespace logisticUpdate
 
 public static bool isRun()
 {
-    Process[] arr = null;
-    arr = Process.GetProcessesByName("logistic");
-    int length = arr.Length;
-    if (length >= 1)
+    Process[] arr = Process.GetProcessesByName("logistic");
+    if (arr.Length >= 1)
     {
         arr[0].EnableRaisingEvents = true;
         if (!arr[0].HasExited)
