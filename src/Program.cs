@@ -71,7 +71,6 @@ namespace logisticUpdate
                 {
                     doc.Load(stream); //执行文件或DLL文件下载地址
                 }
-                wc = null;
                 XmlNode node = doc.SelectSingleNode("Product/FileList");
                 foreach (XmlNode nd in node.ChildNodes)
                 {
